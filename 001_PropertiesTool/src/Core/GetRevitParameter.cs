@@ -1,0 +1,83 @@
+using Autodesk.Revit.DB;
+using Nice3point.Revit.Extensions;
+using PropertiesTool.ViewModels.Objects;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace PropertiesTool.Core
+{
+    public class GetRevitParameter
+    {
+        /// <summary>
+        /// Список уже существующих, общих параметров
+        /// </summary>
+        public static List<ExistingParameterInfo> ParamList { get; set; }
+
+        /// <summary>
+        /// Метод перебора существующих общих параметров и занесения результата в соотв. списки
+        /// </summary>
+        public static void CheckExistingParameters()
+        {
+            // The list is replaced on every call, so it always reflects the bindings of the
+            // current document only.
+            ParamList = new List<ExistingParameterInfo>();
+
+            var iterator = RevitApi.Document.ParameterBindings.ForwardIterator();
+            iterator.Reset();
+
+            while (iterator.MoveNext())
+            {
+                // Bindings are either instance or type bindings; anything not an InstanceBinding
+                // is recorded as bound to type.
+                var elementBinding = iterator.Current as ElementBinding;
+                var instanceBinding = elementBinding as InstanceBinding;
+                var def = iterator.Key;
+
+                if (def == null)
+                    continue;
+
+                var isSharedParam = def is ExternalDefinition;
+                var paramSet = RawConvertSetToList<Category>(elementBinding.Categories);
+                var isInstanceParam = instanceBinding != null;
+                // The shared parameter file is opened once per binding; the GUID stays empty when
+                // no file is set or no name matches.
+                var definitionFile = RevitApi.Application.OpenSharedParameterFile();
+                var guid = string.Empty;
+
+                if (definitionFile != null)
+                {
+                    // The GUID is looked up by name only, so a same-named definition in the file
+                    // can supply a GUID that differs from the bound one.
+                    var paramFromGroup = definitionFile.Groups.SelectMany(dg => dg.Definitions).Where(d => d.Name == def.Name).FirstOrDefault() as ExternalDefinition;
+                    if (paramFromGroup != null)
+                        guid = paramFromGroup.GUID.ToString();
+                }
+
+                var existingParameterInfo = new ExistingParameterInfo
+                {
+                    Name = def.Name,
+                    Group = def.GetGroupTypeId(),
+                    Type = def.GetGroupTypeId(),
+                    BoundToInstance = isInstanceParam,
+                    BoundCategories = paramSet.Select(c => c.Name).ToArray(),
+                    FromShared = isSharedParam,
+                    Guid = guid,
+                    Owner = isSharedParam ? (def as ExternalDefinition).OwnerGroup.Name : string.Empty,
+                };
+
+                ParamList.Add(existingParameterInfo);
+
+            }
+        }
+
+        /// <summary>
+        /// Метод временного преобразования набора категорий сложного параметра в список
+        /// </summary>
+        /// <returns>список категорий</returns>
+        private static List<T> RawConvertSetToList<T>(System.Collections.IEnumerable set)
+        {
+            var list = set.Cast<T>().ToList();
+            return list;
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using Autodesk.Revit.DB;
+using PropertiesTool.ParametersParser.Models;
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.InteropServices;
+
+namespace PropertiesTool.ParametersParser.Core
+{
+	/// <summary>
+	/// Builds Parameter objects straight from a BuiltInParameter value through non-public Revit
+	/// members, without needing an element that owns them.
+	/// </summary>
+	public static class ParametersHandler
+	{
+		private static Parameter GetBuiltinParameter(Document document, BuiltInParameter builtinParameter)
+		{
+			Type stype = typeof(Document);
+
+			Type type = typeof(Parameter);
+			Type adocType = Assembly.GetAssembly(type)?.GetType("ADocument");
+			Type elementIdType = Assembly.GetAssembly(type)?.GetType("ElementId");
+
+			FieldInfo idField = elementIdType?.GetField("<alignment member>", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+
+
+			MethodInfo getADocumentMethod = stype.GetMethod("getADocument", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+			ConstructorInfo ctor = type.GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly, null,
+				new Type[] { adocType?.MakePointerType(), elementIdType?.MakePointerType() }, null);
+
+
+			// The enum value is stored into the ElementId's field, so the built-in parameter id
+			// becomes the element id.
+			object elementId = Activator.CreateInstance(elementIdType);
+			idField?.SetValue(elementId, builtinParameter);
+
+			// The handle keeps the boxed ElementId from being collected while its pointer is
+			// passed to the constructor; it is freed right after.
+			GCHandle elementIdAlloc = GCHandle.Alloc(elementId);
+			IntPtr elementIdIntPtr = GCHandle.ToIntPtr(elementIdAlloc);
+
+			Marshal.StructureToPtr(elementId, elementIdIntPtr, true);
+
+			object builtinParameter_ =
+				ctor.Invoke(new object[] { getADocumentMethod.Invoke(document, null), elementIdIntPtr });
+
+			elementIdAlloc.Free();
+
+			return (Parameter)builtinParameter_;
+		}
+
+		public static List<BuiltInInfo> GetParametersInfos(Document document, string revitVersionNumber)
+		{
+			List<BuiltInInfo> builtInInfoList = new();
+			// Every enum value is tried, including ones the document cannot resolve.
+			foreach (BuiltInParameter builtInParameterVal in Enum.GetValues(typeof(BuiltInParameter)))
+			{
+				Parameter parameter = GetBuiltinParameter(document, builtInParameterVal);
+				// A null Definition means the document has no such parameter, so it is skipped.
+				if (parameter.Definition is not null)
+				{
+					BuiltInInfo builtInInfo = new BuiltInInfo()
+					{
+						Name = parameter.Definition.Name,
+						BuiltInName = builtInParameterVal.ToString(),
+						IsBuiltIn = true,
+						RevitVersion = revitVersionNumber
+					};
+
+					builtInInfoList.Add(builtInInfo);
+				}
+			}
+			return builtInInfoList;
+		}
+	}
+}
