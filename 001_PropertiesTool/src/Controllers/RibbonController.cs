@@ -13,7 +13,7 @@ using PropertiesTool.Core;
 using PropertiesTool.Core.ExtensibleStorage;
 using PropertiesTool.Resources.Localization;
 using PropertiesTool.Utils;
-using PropertiesTool.ViewModels.Objects.DockPanelTools;
+using static PropertiesTool.ViewModels.Objects.DockPanelTools;
 using PropertiesTool.Views;
 
 namespace PropertiesTool.Controllers;

@@ -17,7 +17,7 @@ public static class BuildListParameter
     /// Assumes a non-empty selection; First throws on an empty collection, and only the first
     /// element's category is used.
     /// </summary>
-    public static void BuildListParameterTest(ICollection<Element> elements)
+    public static void BuildListParameterTest(this ICollection<Element> elements)
     {
         var viewModel = PropertiesToolView.PropertiesToolViewModel;
         viewModel.ParameterModels = new ObservableCollection<ParametersSchemaDto>(
@@ -30,7 +30,7 @@ public static class BuildListParameter
         viewModel.ListCollectionView.Filter = FilterDiscipline;
     }
 
-    public static void BuildListParameterMultiElements(ICollection<Element> elements)
+    public static void BuildListParameterMultiElements(this ICollection<Element> elements)
     {
         var viewModel = PropertiesToolView.PropertiesToolViewModel;
         // Empty selection leaves the current list untouched.

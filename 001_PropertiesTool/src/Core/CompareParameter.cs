@@ -124,7 +124,7 @@ namespace PropertiesTool.Core
         /// <param name="cats">Набор категорий</param>
         /// <param name="group">Группа параметров</param>
         /// <param name="inst">true - привязка по экземпляру, false - по типу</param>
-        public static void AttachSharedParameter(Application app, string name, CategorySet cats, ForgeTypeId group,
+        public static void AttachSharedParameter(Autodesk.Revit.ApplicationServices.Application app, string name, CategorySet cats, ForgeTypeId group,
             bool inst)
         {
             // Searches every group of the current shared parameter file by name; when several
@@ -149,7 +149,7 @@ namespace PropertiesTool.Core
                 .Aggregate(new CategorySet(), (set, cat) => { set.Insert(cat); return set; });
 
             var binding = inst
-                ? app.Create.NewInstanceBinding(builtCats)
+                ? (Binding)app.Create.NewInstanceBinding(builtCats)
                 : app.Create.NewTypeBinding(builtCats);
 
             // Insert returns false instead of throwing when the definition is already bound; that

@@ -6,13 +6,13 @@ using System.Globalization;
 
 namespace PropertiesTool.Core
 {
-    internal abstract class GetSetRevitValue
+    internal static class GetSetRevitValue
     {
         /// <summary>
         /// Метод получения параметра по предоставленной гуиде
         /// </summary>
         /// <returns>Параметр</returns>
-        public static Parameter GetParameter(ParametersSchemaDto parameterModel, Element element)
+        public static Parameter GetParameter(this ParametersSchemaDto parameterModel, Element element)
         {
 
             // Built-in parameters are found by enum name; Enum.Parse throws on a name not in
@@ -28,7 +28,7 @@ namespace PropertiesTool.Core
         /// <summary>
         /// Метод получения значения параметра
         /// </summary>
-        public static string GetParameterValue(Parameter param)
+        public static string GetParameterValue(this Parameter param)
         {
             var value = string.Empty;
 

@@ -17,7 +17,7 @@ namespace PropertiesTool.Core;
 /// </summary>
 public static class JsonCreator
 {
-   public static List<ParametersSchema> ParameterModels = new List<ParametersSchema>();
+   public static List<ParameterModel> ParameterModels = new List<ParameterModel>();
    public static List<CategoryClassification> CategoryClassifications = new List<CategoryClassification>();
 
 
@@ -29,7 +29,7 @@ public static class JsonCreator
    {
       JsonSerializerOptions serializerOptions = new JsonSerializerOptions();
 
-      ParameterModels = JsonSerializer.Deserialize<List<ParametersSchema>>(content, serializerOptions)
+      ParameterModels = JsonSerializer.Deserialize<List<ParameterModel>>(content, serializerOptions)
          .OrderBy(p => p.ParameterName.Name).ToList();
       InvalidateProjectElements();
    }
@@ -46,7 +46,7 @@ public static class JsonCreator
    /// </summary>
    public static void CreateJsonFile(string path, List<SharedParameterFile> sharedParameterFiles, XmlData xmlData)
    {
-      List<ParametersSchema> parameterModels = new List<ParametersSchema>();
+      List<ParameterModel> parameterModels = new List<ParameterModel>();
       foreach (XmlProperty property in xmlData.Properties)
       {
          // Name matching is exact and case-sensitive; with duplicate names across text files the
@@ -66,7 +66,7 @@ public static class JsonCreator
             bool read = sp is { IsModifiable: false };
             if (sp != null)
             {
-               parameterModels.Add(new ParametersSchema()
+               parameterModels.Add(new ParameterModel()
                {
                   ParameterGuid = sp.Guid,
                   ParameterName = nameModel,
@@ -101,7 +101,7 @@ public static class JsonCreator
                nameModel.IsBuiltIn = property.BuiltinCheck;
                nameModel.Name = property.Name;
 
-               parameterModels.Add(new ParametersSchema()
+               parameterModels.Add(new ParameterModel()
                {
                   ParameterGuid = null,
                   ParameterName = nameModel,
@@ -140,7 +140,7 @@ public static class JsonCreator
       Process.Start("explorer.exe", path);
    }
 
-   private static void CreateJson(string path, XmlData xmlData, List<ParametersSchema> parameterModels,
+   private static void CreateJson(string path, XmlData xmlData, List<ParameterModel> parameterModels,
       JsonSerializerOptions options)
    {
        // Indented output gets plain names, compact output gets the "_Server" suffix, e.g.
@@ -161,7 +161,7 @@ public static class JsonCreator
 
    private static void InvalidateProjectElements()
    {
-      IEnumerable<ParametersSchema> parameters = ParameterModels
+      IEnumerable<ParameterModel> parameters = ParameterModels
          .Where(p => p.ParameterName.BuiltInName == "PHASE_CREATED");
 
       // Phase names are sorted so the allowed values stay in a stable order.
@@ -170,7 +170,7 @@ public static class JsonCreator
          .OrderBy(i => i)
          .ToList();
 
-      foreach (ParametersSchema parameter in parameters)
+      foreach (ParameterModel parameter in parameters)
       {
          parameter.ExpectedValues = phases;
       }

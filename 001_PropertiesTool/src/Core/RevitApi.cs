@@ -13,7 +13,7 @@ namespace PropertiesTool.Core
         /// </summary>
         public static UIApplication UiApplication { get; set; }
 
-        public static Application Application => UiApplication.Application;
+        public static Autodesk.Revit.ApplicationServices.Application Application => UiApplication.Application;
 
         public static UIDocument UiDocument => UiApplication.ActiveUIDocument;
 
