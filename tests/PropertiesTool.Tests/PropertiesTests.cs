@@ -45,6 +45,25 @@ public class PropertiesTests
     }
 
     [Fact]
+    public void AParameterTheProjectAlreadyBindsIsNotCreatedAgain()
+    {
+        using var session = new Session();
+        var application = session.Host.Application;
+        session.Host.Open("Tower.rvt");
+        application.SharedParametersFilename = Path.GetTempFileName();
+        var existing = application.OpenSharedParameterFile().Groups.Create("Existing").Definitions.Create(
+            new ExternalDefinitionCreationOptions("Fire Rating", SpecTypeId.String.Text) { GUID = new Guid("3d2f6b1c-8a4e-4f7b-9c21-5e6a7b8c9d01") });
+        application.ActiveDocument.ParameterBindings.Insert(existing, new InstanceBinding(new CategorySet()), GroupTypeId.Data);
+
+        session.Host.Press("Properties");
+
+        Assert.DoesNotContain("[Revit]", session.Output);
+        Assert.DoesNotContain("Fire Rating", File.ReadAllText(SharedParameterFile));
+        Assert.Equal(["Fire Rating", "BIMids Classification", "Load Bearing"],
+            application.ActiveDocument.ParameterBindings.Select(b => b.Key.Name));
+    }
+
+    [Fact]
     public void AnExpiredTrialRefusesPropertiesAndDoesNothingElse()
     {
         using var session = new Session(DateTime.UtcNow.Date.AddDays(-1).Ticks.ToString());
