@@ -323,7 +323,6 @@ namespace Autodesk.Revit.DB
 
         public Definition Create(ExternalDefinitionCreationOptions options)
         {
-            if (this.Any(d => d.Name == options.Name)) throw new ArgumentException("A definition with this name already exists.");
             file.Append(string.Join("\t", "PARAM", options.GUID.ToString("D"), options.Name, options.Type.TypeId, "", groupId,
                 options.Visible ? 1 : 0, options.Description, options.UserModifiable ? 1 : 0, options.HideWhenNoValue ? 1 : 0));
             return Add(options);
@@ -407,28 +406,25 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         private static readonly Dictionary<Guid, Schema> Registered = new();
 
-        internal Schema(Guid guid, Dictionary<string, Type> fields)
+        internal Schema(Guid guid)
         {
             GUID = guid;
-            Fields = fields;
             Registered[guid] = this;
         }
 
         public Guid GUID { get; }
-        internal Dictionary<string, Type> Fields { get; }
         public static Schema Lookup(Guid guid) => Registered.TryGetValue(guid, out var schema) ? schema : null;
     }
 
     public class SchemaBuilder(Guid guid)
     {
-        private readonly Dictionary<string, Type> _fields = new();
         public SchemaBuilder SetSchemaName(string name) => this;
         public SchemaBuilder SetDocumentation(string documentation) => this;
         public SchemaBuilder SetVendorId(string vendorId) => this;
         public SchemaBuilder SetReadAccessLevel(AccessLevel level) => this;
         public SchemaBuilder SetWriteAccessLevel(AccessLevel level) => this;
-        public void AddSimpleField(string name, Type type) => _fields.Add(name, type);
-        public Schema Finish() => new(guid, _fields);
+        public void AddSimpleField(string name, Type type) { }
+        public Schema Finish() => new(guid);
     }
 
     /// <summary>The data of one schema on one element; an entity made without a schema is not valid.</summary>
@@ -442,15 +438,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Schema Schema { get; }
         public bool IsValid() => Schema is not null;
 
-        public T Get<T>(string fieldName) =>
-            Schema.Fields.ContainsKey(fieldName) ? _values.TryGetValue(fieldName, out var value) ? (T)value : default
-            : throw new ArgumentException("No such field: " + fieldName);
-
-        public void Set<T>(string fieldName, T value)
-        {
-            if (!Schema.Fields.TryGetValue(fieldName, out var type) || type != typeof(T))
-                throw new ArgumentException("No field of this type: " + fieldName);
-            _values[fieldName] = value;
-        }
+        public T Get<T>(string fieldName) => _values.TryGetValue(fieldName, out var value) ? (T)value : default;
+        public void Set<T>(string fieldName, T value) => _values[fieldName] = value;
     }
 }
