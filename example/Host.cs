@@ -90,8 +90,11 @@ public class Host
     }
 
     public IEnumerable<Autodesk.Windows.RibbonItem> RibbonItems() =>
-        ComponentManager.Ribbon.Tabs.SelectMany(tab => tab.Panels).SelectMany(panel => panel.Source.Items)
-            .SelectMany(item => item is RibbonRowPanel row ? row.Items : [item]);
+        ComponentManager.Ribbon.Tabs.SelectMany(tab => tab.Panels).SelectMany(PanelItems);
+
+    /// <summary>The items of a panel, those of its row panels included.</summary>
+    private static IEnumerable<Autodesk.Windows.RibbonItem> PanelItems(Autodesk.Windows.RibbonPanel panel) =>
+        panel.Source.Items.SelectMany(item => item is RibbonRowPanel row ? row.Items : [item]);
 
     /// <summary>Prints the ribbon and the active document's parameter bindings.</summary>
     public void Print()
@@ -102,7 +105,7 @@ public class Host
             foreach (var panel in tab.Panels)
             {
                 Console.WriteLine($"  Panel {panel.Source.Title}{(panel.IsEnabled ? "" : " (disabled)")}{(panel.IsVisible ? "" : " (hidden)")}");
-                foreach (var item in panel.Source.Items.SelectMany(i => i is RibbonRowPanel row ? row.Items : [i]))
+                foreach (var item in PanelItems(panel))
                     if (item is RibbonCombo combo)
                         Console.WriteLine($"    {combo.Text}: [{string.Join(", ", combo.Items.Select(i => i.Text))}] current: {combo.Current?.Text ?? "none"}");
                     else if (item is RibbonButton)
