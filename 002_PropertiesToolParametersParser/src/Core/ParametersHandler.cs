@@ -35,17 +35,16 @@ namespace PropertiesTool.ParametersParser.Core
 			object elementId = Activator.CreateInstance(elementIdType);
 			idField?.SetValue(elementId, builtinParameter);
 
-			// The handle keeps the boxed ElementId from being collected while its pointer is
-			// passed to the constructor; it is freed right after.
-			GCHandle elementIdAlloc = GCHandle.Alloc(elementId);
-			IntPtr elementIdIntPtr = GCHandle.ToIntPtr(elementIdAlloc);
+			// The ElementId is copied into unmanaged memory whose pointer is passed to the
+			// constructor; it is freed right after.
+			IntPtr elementIdIntPtr = Marshal.AllocHGlobal(Marshal.SizeOf(elementIdType));
 
-			Marshal.StructureToPtr(elementId, elementIdIntPtr, true);
+			Marshal.StructureToPtr(elementId, elementIdIntPtr, false);
 
 			object builtinParameter_ =
 				ctor.Invoke(new object[] { getADocumentMethod.Invoke(document, null), elementIdIntPtr });
 
-			elementIdAlloc.Free();
+			Marshal.FreeHGlobal(elementIdIntPtr);
 
 			return (Parameter)builtinParameter_;
 		}
