@@ -52,7 +52,7 @@ public class CreateJsonTests
         Assert.False(phaseCreated.TryGetProperty("ParameterGuid", out _));
         Assert.True(phaseCreated.GetProperty("ReadOnly").GetBoolean());
 
-        // A category without pvalue is classified by its BIMQ text, once the property is seen again.
+        // A category without pvalue is classified by its BIMQ text.
         var classifications = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "Classifications.json"))).RootElement;
         Assert.Equal(["OST_Floors:Slabs", "OST_Walls:Walls"], classifications.EnumerateArray()
             .Select(c => c.GetProperty("Name").GetString() + ":" + string.Join("|", Strings(c.GetProperty("Classification")))).OrderBy(s => s));

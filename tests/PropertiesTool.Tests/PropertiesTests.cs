@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Windows;
 using Nice3point.Revit.Extensions;
+using PropertiesTool.Core;
 using PropertiesTool.Core.ExtensibleStorage;
 using PropertiesTool.ViewModels.Objects;
 using Xunit;
@@ -33,6 +34,8 @@ public class PropertiesTests
         Assert.Equal(GroupTypeId.FireProtection, document.ParameterBindings.GetGroup(fireRating));
         var binding = Assert.IsType<InstanceBinding>(bindings[1].Value);
         Assert.Equal(["Doors", "Floors", "Walls", "Windows"], binding.Categories.Cast<Category>().Select(c => c.Name).OrderBy(n => n));
+        // Load Bearing is classified as Walls only, so it gets only the Walls classification's categories.
+        Assert.Equal(["Floors", "Walls"], ((ElementBinding)bindings[2].Value).Categories.Cast<Category>().Select(c => c.Name).OrderBy(n => n));
 
         var lines = File.ReadAllLines(SharedParameterFile);
         Assert.Equal("GROUP\t1\tBIMids", lines[1]);
@@ -59,6 +62,7 @@ public class PropertiesTests
 
         Assert.DoesNotContain("[Revit]", session.Output);
         Assert.DoesNotContain("Fire Rating", File.ReadAllText(SharedParameterFile));
+        Assert.Equal(SpecTypeId.String.Text, GetRevitParameter.ParamList.Single().Type);
         Assert.Equal(["Fire Rating", "BIMids Classification", "Load Bearing"],
             application.ActiveDocument.ParameterBindings.Select(b => b.Key.Name));
     }

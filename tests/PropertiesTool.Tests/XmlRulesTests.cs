@@ -1,7 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Autodesk.Revit.DB;
 using PropertiesTool.Core;
 using Xunit;
 
@@ -59,9 +59,37 @@ public class XmlRulesTests
         var design = Assert.Single(fireRating.PhaseResponsables);
         Assert.Equal(["OST_Doors", "OST_Floors", "OST_Walls"], design.Categorie.OrderBy(c => c));
         Assert.Equal(["Openings", "Slabs", "Walls"], design.Classification.OrderBy(c => c));
+        // Each property's category set holds its own categories only.
+        Assert.Equal(["Walls"], data.Properties.Single(p => p.Name == "Phase Created").Categories.Cast<Category>().Select(c => c.Name));
         var classified = data.Classifications.Select(c => c.Name).OrderBy(c => c).ToList();
-        Assert.Superset(new HashSet<string> { "OST_Doors", "OST_Walls" }, classified.ToHashSet());
+        Assert.Equal(["OST_Doors", "OST_Floors", "OST_Walls"], classified);
         Assert.Equal(classified, data.Properties.Single(p => p.Name == "ClassificationCode").ListCategories.OrderBy(c => c));
+    }
+
+    [Fact]
+    public void ParsePropertiesReadsAPropertyWithoutValueTypeOrPvalue()
+    {
+        // Width is classified by its BIMQ text when first seen; its second item has neither BIMQ nor pvalue.
+        const string group = """
+              <PropertyDefinitionGroup>
+                <Name><Revit>Dimensions</Revit></Name>
+                <PropertyDefinitions><PropertyDefinition>
+                  <Name><Revit>Width</Revit></Name>
+                  <Availability><AvailabilityItems>{0}</AvailabilityItems></Availability>
+                </PropertyDefinition></PropertyDefinitions>
+              </PropertyDefinitionGroup>
+            """;
+        var folder = FolderWith("Width.xml", "<Requirements><ExchangeRequirements><ExchangeRequirement owner=\"Structure\" phase_code=\"Design\" /></ExchangeRequirements>" +
+                                             string.Format(group, "<AvailabilityItem><CategoryId>OST_Floors</CategoryId><BIMQ>Slabs</BIMQ></AvailabilityItem>") +
+                                             string.Format(group, "<AvailabilityItem><CategoryId>OST_Walls</CategoryId></AvailabilityItem>") + "</Requirements>");
+        using var session = new Session();
+        session.Host.Open("Tower.rvt");
+
+        var data = Xml.ParseProperties(folder);
+
+        var classification = Assert.Single(data.Classifications);
+        Assert.Equal(("OST_Floors", "Slabs"), (classification.Name, Assert.Single(classification.Classification)));
+        Assert.Equal(["OST_Floors", "OST_Walls"], data.Properties.Single(p => p.Name == "Width").ListCategories);
     }
 
     [Fact]

@@ -38,9 +38,9 @@ public static class BuildListParameter
             return;
         var firstElementCategory = (BuiltInCategory)elements.First().Category.Id.Value;
         var parameters = FilterByCategory(firstElementCategory.ToString());
-        // When every element shares one name, only the first category matters and the
-        // single-element discipline filter applies.
-        if (elements.All(x => x.Name == elements.First().Name))
+        // When every element shares one name and category, only the first category matters and
+        // the single-element discipline filter applies.
+        if (elements.All(x => x.Name == elements.First().Name && x.Category.Name == elements.First().Category.Name))
         {
             viewModel.ParameterModels = new ObservableCollection<ParametersSchemaDto>(parameters);
             viewModel.ListCollectionView.Refresh();
@@ -123,9 +123,9 @@ public static class BuildListParameter
         var elementCategoryNames = PropertiesToolView.PropertiesToolViewModel.Elements
             .Select(e => e.Category.BuiltInCategory.ToString()).ToList();
 
-        // True when any classification covers any selected category; it does not depend on this
-        // row.
+        // True when one of this row's classifications covers any selected category.
         var checkClassification = JsonHandler.Classifications
+            .Where(c => viewModelParameter.BimUses!.Any(x => x.Classification.Contains(c.ClassificationInfo.Name.En)))
             .Any(c => c.Categories.Any(category => elementCategoryNames.Contains(category)));
 
         return checkClassification && checkBimUse;

@@ -22,8 +22,8 @@ namespace PropertiesTool.Core
         public static Definition CreateSharedParameter(string name, string group, string type, bool isModifiable,
             bool isVisible, bool hideWhenNoValue, string guid, string description)
         {
-            // Any failure while opening the file, parsing the GUID or creating the definition
-            // yields null; the caller treats null as "skip binding".
+            // Any failure while opening the file, parsing the GUID or creating the definition is
+            // shown and yields null; the caller treats null as "skip binding".
             try
             {
                 var definitionFile = RevitApi.UiApplication.Application.OpenSharedParameterFile();
@@ -53,8 +53,9 @@ namespace PropertiesTool.Core
                 parameter = definitionGroup.Definitions.Create(opt);
                 return parameter;
             }
-            catch
+            catch (Exception e)
             {
+                TaskDialog.Show(Dialogs.ErrorLabel, e.Message);
                 return null;
             }
         }
@@ -219,16 +220,15 @@ namespace PropertiesTool.Core
                         continue;
                     var builtInCat = new List<BuiltInCategory>();
 
-                    // Every parameter gets the categories of all classifications, not only its
-                    // own, because the list is rebuilt from the whole set each pass.
+                    // Each parameter gets the categories of its own classifications only.
                     foreach (var buildInCategory in from classificationInfo in JsonHandler.Classifications
+                                                    where parameterModel.Classifications.Contains(classificationInfo.ClassificationInfo.Name.En)
                                                     from buildInCategory in classificationInfo.Categories
                                                     select buildInCategory)
                     {
-                        // A category name that fails to parse still adds the enum's default value,
-                        // since the TryParse result is not checked.
-                        Enum.TryParse(buildInCategory, out BuiltInCategory category);
-                        builtInCat.Add(category);
+                        // A category name that fails to parse is left out.
+                        if (Enum.TryParse(buildInCategory, out BuiltInCategory category))
+                            builtInCat.Add(category);
                     }
 
 

@@ -39,15 +39,15 @@ namespace PropertiesTool.Core
                 var isSharedParam = def is ExternalDefinition;
                 var paramSet = RawConvertSetToList<Category>(elementBinding.Categories);
                 var isInstanceParam = instanceBinding != null;
-                // The shared parameter file is opened once per binding; the GUID stays empty when
-                // no file is set or no name matches.
+                // A shared definition gives its own GUID; for any other the shared parameter file is
+                // opened once per binding, and the GUID stays empty when no file is set or no name
+                // matches.
                 var definitionFile = RevitApi.Application.OpenSharedParameterFile();
-                var guid = string.Empty;
+                var guid = isSharedParam ? (def as ExternalDefinition).GUID.ToString() : string.Empty;
 
-                if (definitionFile != null)
+                if (definitionFile != null && !isSharedParam)
                 {
-                    // The GUID is looked up by name only, so a same-named definition in the file
-                    // can supply a GUID that differs from the bound one.
+                    // The GUID is looked up by name only.
                     var paramFromGroup = definitionFile.Groups.SelectMany(dg => dg.Definitions).Where(d => d.Name == def.Name).FirstOrDefault() as ExternalDefinition;
                     if (paramFromGroup != null)
                         guid = paramFromGroup.GUID.ToString();
@@ -57,7 +57,7 @@ namespace PropertiesTool.Core
                 {
                     Name = def.Name,
                     Group = def.GetGroupTypeId(),
-                    Type = def.GetGroupTypeId(),
+                    Type = def.GetDataType(),
                     BoundToInstance = isInstanceParam,
                     BoundCategories = paramSet.Select(c => c.Name).ToArray(),
                     FromShared = isSharedParam,

@@ -13,12 +13,13 @@ internal static class SharedParameter
 {
    public static List<SharedParameterFile> GetSharedParameters(string path)
    {
-      var groupParameterSharedFiles = new List<GroupSharedParameter>();
       var sharedParameterFiles = new List<SharedParameterFile>();
       // GROUP lines must come before the PARAM lines that refer to them, or Group stays null.
       var pathSP = Directory.GetFiles(path, "*.txt", SearchOption.AllDirectories);
       foreach (string t in pathSP)
       {
+         // Group ids are numbered per file.
+         var groupParameterSharedFiles = new List<GroupSharedParameter>();
          var textFile = File.ReadAllLines(t);
          foreach (string line in textFile)
          {

@@ -84,21 +84,19 @@ internal abstract class Xml
          }
       }
 
-      // This list is never reset, so each property's set holds its own categories plus those of
-      // every property before it.
-      var categories = new List<BuiltInCategory>();
       foreach (XmlProperty property in properties)
       {
+         // Each property's set holds its own categories only.
+         var categories = new List<BuiltInCategory>();
          foreach (string currentCategory in property.ListCategories)
          {
-            // An unknown name fails to parse and adds the default enum value.
-            _ = Enum.TryParse(currentCategory, out BuiltInCategory builtCategory);
-            categories.Add(builtCategory);
+            // An unknown name fails to parse and is left out.
+            if (Enum.TryParse(currentCategory, out BuiltInCategory builtCategory))
+               categories.Add(builtCategory);
          }
 
-         // ClassificationCode has no ValueDescriptor; other properties without one throw on
-         // ToLower.
-         if (property.Name != "ClassificationCode")
+         // ClassificationCode, like any property without a ValueDescriptor, has no value type.
+         if (property.Name != "ClassificationCode" && property.ValueDescriptor is not null)
          {
             string[] originalString = property.ValueDescriptor.ToLower().Split('_');
             string result = string.Join(string.Empty, originalString);
@@ -195,8 +193,7 @@ internal abstract class Xml
 
          categories.Add(categoryIdNode.InnerText);
 
-         // On first sighting only a category with a pvalue attribute is classified; BIMQ text is
-         // not used as a fallback here.
+         // A category is classified by its pvalue attribute, or else by its BIMQ text.
          if (categoryIdNode.Attributes != null && categoryIdNode.Attributes["pvalue"] != null)
          {
             if (!categoryClassifications.Any(x => x.Name == categoryIdNode.InnerText))
@@ -219,6 +216,8 @@ internal abstract class Xml
                }
             }
          }
+         else if (typeNode is not null)
+            BuildClassification(typeNode, categoryIdNode, categoryClassifications);
 
          // This can list a category twice if an item repeats it.
          property.ListCategories.Add(categoryIdNode.InnerText);
@@ -237,7 +236,8 @@ internal abstract class Xml
    }
 
    /// <summary>
-   /// Records one category's classification, using pvalue when present and BIMQ text otherwise.
+   /// Records one category's classification, using pvalue when present and BIMQ text otherwise;
+   /// a category with neither is not classified.
    /// </summary>
    private static void BuildClassification(XmlNode bimq, XmlNode categoryId, List<CategoryClassification> categoryClassifications) {
       if (!categoryClassifications.Any(x => x.Name == categoryId.InnerText)) {
@@ -251,8 +251,7 @@ internal abstract class Xml
                      categoryId.Attributes["pvalue"].Value
                   }
                });
-            } else {
-               // A null bimq with no pvalue throws here.
+            } else if (bimq is not null) {
                categoryClassifications.Add(new CategoryClassification
                {
                   Name = categoryId.InnerText,
@@ -270,7 +269,7 @@ internal abstract class Xml
             {
                @class.Classification.Add(categoryId.Attributes["pvalue"].Value);
             }
-         } else if (@class != null && !@class.Classification.Contains(bimq.InnerText))
+         } else if (@class != null && bimq is not null && !@class.Classification.Contains(bimq.InnerText))
          {
             @class.Classification.Add(bimq.InnerText);
          }

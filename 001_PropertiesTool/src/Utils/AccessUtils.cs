@@ -7,8 +7,8 @@ namespace PropertiesTool.Utils;
 public static class AccessUtils
 {
     /// <summary>
-    /// True as soon as one rule grants WriteData to a role the current user holds; deny rules are
-    /// not weighed, so a grant can win even when a deny also applies.
+    /// True when a rule grants WriteData to a role the current user holds and no such rule denies
+    /// it.
     /// </summary>
     public static bool CheckWriteAccess(string path)
     {
@@ -25,8 +25,9 @@ public static class AccessUtils
             if (principal.IsInRole(rule.IdentityReference.Value) &&
                 (rule.FileSystemRights & FileSystemRights.WriteData) == FileSystemRights.WriteData)
             {
+                if (rule.AccessControlType == AccessControlType.Deny)
+                    return false;
                 result = true;
-                break;
             }
         }
 

@@ -112,8 +112,8 @@ namespace PropertiesTool.ViewModels
             if (SelectedClassification == "" || SelectedClassification == ToolPaletteDialog.ClassificationSelected || SelectedClassification == ToolPaletteDialog.СategorySelected)
                 if (Classification.Count == 1 || SelectedClassification == "")
                 {
-                    // First throws when Classification is empty.
-                    SelectedClassification = Classification.First();
+                    // With no choice the value stays empty.
+                    SelectedClassification = Classification.FirstOrDefault() ?? string.Empty;
                 }
         }
 
@@ -154,7 +154,7 @@ namespace PropertiesTool.ViewModels
 
                     if (filterClassification == "")
                     {
-                        filterClassification = Classification.First();
+                        filterClassification = Classification.FirstOrDefault() ?? string.Empty;
                     }
                 }
 
@@ -199,7 +199,7 @@ namespace PropertiesTool.ViewModels
                             var builtInParameter = (BuiltInParameter)Enum.Parse(typeof(BuiltInParameter), parameterModel.ParameterInfo.ParameterBuiltInInfo.BuiltInName);
                             Element element = RevitApi.Document.GetElement(elements.First().Id);
                             Parameter parameterById = element.FindParameter(builtInParameter);
-                            if (parameterById.HasValue != parameters.First().HasValue) parameters = [parameterById];
+                            if (parameterById is not null && parameterById.HasValue != parameters.First().HasValue) parameters = [parameterById];
                         }
 
                     // HasValue is true only when every found parameter holds a value; with no
@@ -445,9 +445,9 @@ namespace PropertiesTool.ViewModels
         /// <summary>
         /// Skips the refresh when the value is unchanged.
         /// </summary>
-        partial void OnListCollectionViewChanged(ICollectionView value)
+        partial void OnListCollectionViewChanged(ICollectionView oldValue, ICollectionView value)
         {
-            if (ListCollectionView == value) return;
+            if (oldValue == value) return;
             ListCollectionView.Refresh();
         }
 
