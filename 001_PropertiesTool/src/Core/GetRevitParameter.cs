@@ -42,10 +42,10 @@ namespace PropertiesTool.Core
                 // A shared definition gives its own GUID; for any other the shared parameter file is
                 // opened once per binding, and the GUID stays empty when no file is set or no name
                 // matches.
-                var definitionFile = RevitApi.Application.OpenSharedParameterFile();
+                var definitionFile = isSharedParam ? null : RevitApi.Application.OpenSharedParameterFile();
                 var guid = isSharedParam ? (def as ExternalDefinition).GUID.ToString() : string.Empty;
 
-                if (definitionFile != null && !isSharedParam)
+                if (definitionFile != null)
                 {
                     // The GUID is looked up by name only.
                     var paramFromGroup = definitionFile.Groups.SelectMany(dg => dg.Definitions).Where(d => d.Name == def.Name).FirstOrDefault() as ExternalDefinition;
