@@ -83,7 +83,7 @@ public static class SelectionController
             if (gid is null) return;
             if (discipline is null) return;
 
-            BuildListParameter.BuildListParameterTest(elements);
+            BuildListParameter.BuildListParameterSingleCategory(elements);
             PropertiesToolView.PropertiesToolViewModel.ListCollectionView.Refresh();
         }
         else
@@ -95,7 +95,7 @@ public static class SelectionController
 
             if (allEqual)
             {
-                BuildListParameter.BuildListParameterTest(elements);
+                BuildListParameter.BuildListParameterSingleCategory(elements);
                 PropertiesToolView.PropertiesToolViewModel.ListCollectionView.Refresh();
             }
             else

@@ -77,15 +77,15 @@ public class SoftwareUpdateController
 
             foreach (Match match in matches)
             {
-                var withOutPath = match.Groups[1].Value;
+                var link = match.Groups[1].Value;
 
-                if (writeAccess && withOutPath.Contains("MultiUser")) continue;
+                if (writeAccess && link.Contains("MultiUser")) continue;
 
-                var versionMatch = Regex.Match(withOutPath, VersionPattern);
+                var versionMatch = Regex.Match(link, VersionPattern);
 
                 if (versionMatch.Success) latestVersion = new Version(versionMatch.Value);
 
-                _downloadUrl = ServerUrl.AppendPath(withOutPath);
+                _downloadUrl = ServerUrl.AppendPath(link);
                 break;
             }
 

@@ -17,7 +17,7 @@ public static class BuildListParameter
     /// Assumes a non-empty selection; First throws on an empty collection, and only the first
     /// element's category is used.
     /// </summary>
-    public static void BuildListParameterTest(this ICollection<Element> elements)
+    public static void BuildListParameterSingleCategory(this ICollection<Element> elements)
     {
         var viewModel = PropertiesToolView.PropertiesToolViewModel;
         viewModel.ParameterModels = new ObservableCollection<ParametersSchemaDto>(
@@ -53,10 +53,10 @@ public static class BuildListParameter
         // category narrows the list.
         foreach (var element in elements.Skip(1))
         {
-            var catelem = (BuiltInCategory)element.Category.Id.Value;
+            var elementCategory = (BuiltInCategory)element.Category.Id.Value;
             // Intersect relies on the DTO's equality; the mapper builds new DTOs on every call, so
             // reference equality would leave the list empty.
-            parameters = parameters.Intersect(FilterByCategory(catelem.ToString())).ToList();
+            parameters = parameters.Intersect(FilterByCategory(elementCategory.ToString())).ToList();
         }
 
         viewModel.ParameterModels = new ObservableCollection<ParametersSchemaDto>(parameters);

@@ -130,14 +130,14 @@ namespace PropertiesTool.Core
         {
             // Searches every group of the current shared parameter file by name; when several
             // groups hold the same name, the first match is bound.
-            var external = app.OpenSharedParameterFile()
+            var definitions = app.OpenSharedParameterFile()
                .Groups.SelectMany(g => g.Definitions.Cast<ExternalDefinition>())
                .Where(d => d.Name == name)
                .ToList();
-            if (external == null || external.Count == 0)
+            if (definitions == null || definitions.Count == 0)
                 throw new Exception(Exceptions.InvalidNameInput);
 
-            var definitionName = external.First();
+            var definition = definitions.First();
             var uiApp = new UIApplication(app);
             var uiDoc = uiApp.ActiveUIDocument;
             var document = uiDoc.Document;
@@ -155,7 +155,7 @@ namespace PropertiesTool.Core
 
             // Insert returns false instead of throwing when the definition is already bound; that
             // result is ignored here.
-            document.ParameterBindings.Insert(definitionName, binding, group);
+            document.ParameterBindings.Insert(definition, binding, group);
         }
 
         /// <summary>
@@ -218,17 +218,17 @@ namespace PropertiesTool.Core
                     if (parameterModel.SharedParameterInfo.Name == null ||
                         GetRevitParameter.ParamList.Any(x => x.Guid == parameterModel.SharedParameterInfo.ParameterGuid))
                         continue;
-                    var builtInCat = new List<BuiltInCategory>();
+                    var builtInCategories = new List<BuiltInCategory>();
 
                     // Each parameter gets the categories of its own classifications only.
-                    foreach (var buildInCategory in from classificationInfo in JsonHandler.Classifications
-                                                    where parameterModel.Classifications.Contains(classificationInfo.ClassificationInfo.Name.En)
-                                                    from buildInCategory in classificationInfo.Categories
-                                                    select buildInCategory)
+                    foreach (var categoryName in from classificationInfo in JsonHandler.Classifications
+                                                 where parameterModel.Classifications.Contains(classificationInfo.ClassificationInfo.Name.En)
+                                                 from categoryName in classificationInfo.Categories
+                                                 select categoryName)
                     {
                         // A category name that fails to parse is left out.
-                        if (Enum.TryParse(buildInCategory, out BuiltInCategory category))
-                            builtInCat.Add(category);
+                        if (Enum.TryParse(categoryName, out BuiltInCategory category))
+                            builtInCategories.Add(category);
                     }
 
 
@@ -253,7 +253,7 @@ namespace PropertiesTool.Core
                     if (paramDefinition != null)
                         AttachSharedParameter(
                             RevitApi.UiApplication.Application, parameterModel.ParameterInfo.Name.En
-                            , CategoriesDictionary.CategorySet(builtInCat), parameterGroupType, true);
+                            , CategoriesDictionary.CategorySet(builtInCategories), parameterGroupType, true);
                 }
 
                 t.Commit();

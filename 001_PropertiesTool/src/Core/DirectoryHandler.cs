@@ -16,10 +16,10 @@ namespace PropertiesTool.Core
         {
             // Searches the whole temp folder tree and returns the first JSON file whose name
             // matches, or an empty string when none does.
-            var folderHandle = Path.GetTempPath();
-            var instance = Directory.GetFiles(folderHandle, "*.json", SearchOption.AllDirectories);
+            var folderPath = Path.GetTempPath();
+            var files = Directory.GetFiles(folderPath, "*.json", SearchOption.AllDirectories);
 
-            foreach (var file in instance)
+            foreach (var file in files)
             {
                 if (Path.GetFileNameWithoutExtension(file) == configurationFileName) return file;
             }
@@ -32,11 +32,11 @@ namespace PropertiesTool.Core
         /// <returns>возвращает список</returns>
         public static List<string> GetVersions()
         {
-            var folderHandle = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ??
+            var folderPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ??
                                throw new InvalidOperationException("Bad file path.");
             // Only the first .dat file found next to the assembly is used; it is a zip archive
             // copied under a .zip name before extraction.
-            var files = Directory.GetFiles(folderHandle, "*.dat", SearchOption.AllDirectories);
+            var files = Directory.GetFiles(folderPath, "*.dat", SearchOption.AllDirectories);
             var tempPath = Path.GetTempPath();
 
             try

@@ -37,7 +37,7 @@ namespace PropertiesTool.Core
                     continue;
 
                 var isSharedParam = def is ExternalDefinition;
-                var paramSet = RawConvertSetToList<Category>(elementBinding.Categories);
+                var boundCategories = RawConvertSetToList<Category>(elementBinding.Categories);
                 var isInstanceParam = instanceBinding != null;
                 // A shared definition gives its own GUID; for any other the shared parameter file is
                 // opened once per binding, and the GUID stays empty when no file is set or no name
@@ -59,7 +59,7 @@ namespace PropertiesTool.Core
                     Group = def.GetGroupTypeId(),
                     Type = def.GetDataType(),
                     BoundToInstance = isInstanceParam,
-                    BoundCategories = paramSet.Select(c => c.Name).ToArray(),
+                    BoundCategories = boundCategories.Select(c => c.Name).ToArray(),
                     FromShared = isSharedParam,
                     Guid = guid,
                     Owner = isSharedParam ? (def as ExternalDefinition).OwnerGroup.Name : string.Empty,

@@ -20,12 +20,12 @@ namespace PropertiesTool.Core
 
             // Reading a configuration also replaces the shared Parameters and Classifications
             // lists used by the import.
-            var instance = JsonSerializer.Deserialize<ConfigurationSchemaMap>(fileText);
+            var configuration = JsonSerializer.Deserialize<ConfigurationSchemaMap>(fileText);
 
-            Parameters = instance.Properties;
-            Classifications = instance.Classifications;
+            Parameters = configuration.Properties;
+            Classifications = configuration.Classifications;
 
-            return instance;
+            return configuration;
         }
 
         public static List<ParametersSchema> Parameters { get; set; } = new();

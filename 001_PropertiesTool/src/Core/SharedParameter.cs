@@ -15,12 +15,12 @@ internal static class SharedParameter
    {
       var sharedParameterFiles = new List<SharedParameterFile>();
       // GROUP lines must come before the PARAM lines that refer to them, or Group stays null.
-      var pathSP = Directory.GetFiles(path, "*.txt", SearchOption.AllDirectories);
-      foreach (string t in pathSP)
+      var files = Directory.GetFiles(path, "*.txt", SearchOption.AllDirectories);
+      foreach (string file in files)
       {
          // Group ids are numbered per file.
          var groupParameterSharedFiles = new List<GroupSharedParameter>();
-         var textFile = File.ReadAllLines(t);
+         var textFile = File.ReadAllLines(file);
          foreach (string line in textFile)
          {
             // Fields are tab-separated. Lines starting with anything other than GROUP or PARAM,

@@ -378,10 +378,10 @@ internal abstract class Xml
                         phase.Classification.Add(bimCategory);
                   }
                
-                  foreach (var categorie1 in categorie)
+                  foreach (var categoryName in categorie)
                   {
-                     if (phase != null && !phase.Categorie.Contains(categorie1))
-                        phase.Categorie.Add(categorie1);
+                     if (phase != null && !phase.Categorie.Contains(categoryName))
+                        phase.Categorie.Add(categoryName);
                   }
                }
                else

@@ -17,20 +17,20 @@ public static partial class ParametersSchemaMap
         if (schema == null)
             return null;
 
-        var unScheme = new ParametersSchemaDto();
+        var dto = new ParametersSchemaDto();
         // ParameterInfo is copied only when both sides have one; otherwise the new object's
         // default stays.
-        if (schema.ParameterInfo != null && unScheme.ParameterInfo != null)
+        if (schema.ParameterInfo != null && dto.ParameterInfo != null)
         {
-            unScheme.ParameterInfo.Name = schema.ParameterInfo.Name;
-            unScheme.ParameterInfo.ParameterBuiltInInfo = schema.ParameterInfo.ParameterBuiltInInfo;
+            dto.ParameterInfo.Name = schema.ParameterInfo.Name;
+            dto.ParameterInfo.ParameterBuiltInInfo = schema.ParameterInfo.ParameterBuiltInInfo;
         }
 
         // These four are assigned by reference, so the DTO shares its lists with the schema.
-        unScheme.ParameterProperties = schema.ParameterProperties;
-        unScheme.SharedParameterInfo = schema.SharedParameterInfo;
-        unScheme.ExpectedValues = schema.ExpectedValues;
-        unScheme.BimUses = schema.BimUses;
-        return unScheme;
+        dto.ParameterProperties = schema.ParameterProperties;
+        dto.SharedParameterInfo = schema.SharedParameterInfo;
+        dto.ExpectedValues = schema.ExpectedValues;
+        dto.BimUses = schema.BimUses;
+        return dto;
     }
 }

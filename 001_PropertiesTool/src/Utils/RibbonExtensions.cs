@@ -61,8 +61,8 @@ public static class RibbonExtensions
     public static Autodesk.Windows.RibbonPanel GetInternal(this RibbonPanel panel)
     {
         var type = panel.GetType();
-        var filed = type.GetField("m_RibbonPanel", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.NonPublic);
-        return (Autodesk.Windows.RibbonPanel)filed.GetValue(panel);
+        var field = type.GetField("m_RibbonPanel", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.NonPublic);
+        return (Autodesk.Windows.RibbonPanel)field.GetValue(panel);
     }
 
     public static void AddButtons(this RibbonCombo comboBox, IEnumerable<string> items)

@@ -377,7 +377,7 @@ namespace PropertiesTool.ViewModels
                 case 1:
                     if (selectedBimUses.Count == 1) SelectedBimUseNames.Add(selectedBimUses.First().Name);
                     SelectedBimUse = selectedBimUses.First();
-                    Elements.BuildListParameterTest();
+                    Elements.BuildListParameterSingleCategory();
                     ReadParameterValues(Elements);
                     break;
                 default:
@@ -395,7 +395,7 @@ namespace PropertiesTool.ViewModels
         /// </summary>
         partial void OnElementsChanged(ICollection<Element> value)
         {
-            if (value.Count == 1 || value.All(x => x.Category.Name == value.First().Category.Name)) value.BuildListParameterTest();
+            if (value.Count == 1 || value.All(x => x.Category.Name == value.First().Category.Name)) value.BuildListParameterSingleCategory();
             else value.BuildListParameterMultiElements();
 
             ReadClassifications(value);
