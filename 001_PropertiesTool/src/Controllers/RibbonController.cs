@@ -148,7 +148,7 @@ public static class RibbonController
         var currentDiscipline = ValueDiscipline;
         var currentGid        = ValueGid;
         
-        var json              = document.ProjectInformation.LoadEntity<string>(schema, "RibbonStateField");
+        var json              = document.ProjectInformation.LoadEntity<string>(schema, Storage.RibbonStateField);
         
         if (currentDiscipline is null) return;
         if (currentGid is null) return;
@@ -156,7 +156,7 @@ public static class RibbonController
         using var transaction = new Transaction(document, Transactions.StateSaving);
         transaction.Start();
 
-        document.ProjectInformation.SaveEntity(schema, version,  "RibbonVersionField");
+        document.ProjectInformation.SaveEntity(schema, version,  Storage.RibbonVersionField);
 
         var stateDictionary = string.IsNullOrEmpty(json)
             ? new Dictionary<string, string[]>
@@ -167,7 +167,7 @@ public static class RibbonController
 
         stateDictionary![version] = [currentDiscipline, currentGid];
 
-        document.ProjectInformation.SaveEntity(schema, JsonSerializer.Serialize(stateDictionary), "RibbonStateField");
+        document.ProjectInformation.SaveEntity(schema, JsonSerializer.Serialize(stateDictionary), Storage.RibbonStateField);
         transaction.Commit();
     }
 
@@ -180,7 +180,7 @@ public static class RibbonController
         if (document.IsFamilyDocument) return;
         
         var schema  = Storage.GetRibbonSchema();
-        var version = document.ProjectInformation.LoadEntity<string>(schema, "RibbonVersionField");
+        var version = document.ProjectInformation.LoadEntity<string>(schema, Storage.RibbonVersionField);
 
         if (string.IsNullOrEmpty(version)) return;
 
@@ -199,7 +199,7 @@ public static class RibbonController
     {
         if (version is null) return;
 
-        var json = document.ProjectInformation.LoadEntity<string>(schema, "RibbonStateField");
+        var json = document.ProjectInformation.LoadEntity<string>(schema, Storage.RibbonStateField);
 
         if (string.IsNullOrEmpty(json)) return;
 

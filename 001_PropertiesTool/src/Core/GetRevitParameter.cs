@@ -76,8 +76,7 @@ namespace PropertiesTool.Core
         /// <returns>список категорий</returns>
         private static List<T> RawConvertSetToList<T>(System.Collections.IEnumerable set)
         {
-            var list = set.Cast<T>().ToList();
-            return list;
+            return set.Cast<T>().ToList();
         }
     }
 }

@@ -57,9 +57,7 @@ namespace PropertiesTool.Core
 
                 case StorageType.Integer:
 
-                    var intValue = param.AsInteger();
-
-                    value = intValue.ToString();
+                    value = param.AsInteger().ToString();
                     break;
 
                 case StorageType.String:

@@ -91,12 +91,8 @@ public static class JsonCreator
             {
                ParameterNameModel nameModel = new ParameterNameModel();
 
-               bool visible;
-               bool read;
-
-               visible = true;
                // Every built-in parameter is written read-only except WALL_STRUCTURAL_SIGNIFICANT.
-               read = property.BuiltinName != "WALL_STRUCTURAL_SIGNIFICANT";
+               bool read = property.BuiltinName != "WALL_STRUCTURAL_SIGNIFICANT";
                nameModel.BuiltInName = property.BuiltinName;
                nameModel.IsBuiltIn = property.BuiltinCheck;
                nameModel.Name = property.Name;
@@ -108,7 +104,7 @@ public static class JsonCreator
                   ParameterGroup = property.Groupe,
                   ParameterType = property.ValueDescriptor,
                   ParameterDescription = property.Description,
-                  ParameterVisible = visible,
+                  ParameterVisible = true,
                   ReadOnly = read,
                   ParameterRegroupment = "Données d'identification",
                   ParameterTypeOccurence = "Occurence",

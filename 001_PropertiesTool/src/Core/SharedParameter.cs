@@ -25,7 +25,7 @@ internal static class SharedParameter
          {
             // Fields are tab-separated. Lines starting with anything other than GROUP or PARAM,
             // headers included, are ignored.
-            string[] split = line.Split(Convert.ToChar("	"));
+            string[] split = line.Split('\t');
             switch (split[0])
             {
                case "GROUP":

@@ -95,13 +95,6 @@ internal abstract class Xml
                categories.Add(builtCategory);
          }
 
-         // ClassificationCode, like any property without a ValueDescriptor, has no value type.
-         if (property.Name != "ClassificationCode" && property.ValueDescriptor is not null)
-         {
-            string[] originalString = property.ValueDescriptor.ToLower().Split('_');
-            string result = string.Join(string.Empty, originalString);
-         }
-
          property.Categories = CategoriesDictionary.CategorySet(categories);
       }
 

@@ -75,7 +75,7 @@ public static class RibbonExtensions
                 Size = RibbonItemSize.Standard,
                 ShowText = true,
                 ShowImage = false,
-                Id = $"{item + "_ID"}"
+                Id = $"{item}_ID"
             };
 
             comboBox.Items.Add(button);

@@ -375,7 +375,7 @@ namespace PropertiesTool.ViewModels
                     ReadParameterValues(Elements);
                     break;
                 case 1:
-                    if (selectedBimUses.Count == 1) SelectedBimUseNames.Add(selectedBimUses.First().Name);
+                    SelectedBimUseNames.Add(selectedBimUses.First().Name);
                     SelectedBimUse = selectedBimUses.First();
                     Elements.BuildListParameterSingleCategory();
                     ReadParameterValues(Elements);

@@ -36,17 +36,13 @@ namespace PropertiesTool.ParametersParser.Commands
 				try
 				{
 					var options = new JsonSerializerOptions { WriteIndented = true };
-					string jsonString = System.Text.Json.JsonSerializer.Serialize(parametersInfos, options);
+					string jsonString = JsonSerializer.Serialize(parametersInfos, options);
 					File.WriteAllText(filePath, jsonString);
 				}
 				catch
 				{
 					TaskDialog.Show("Error", "There was an error creating JSON file");
 				}
-			}
-			else
-			{
-				return;
 			}
 		}
 

@@ -16,7 +16,7 @@ namespace PropertiesTool.ParametersParser.Core
 	{
 		private static Parameter GetBuiltinParameter(Document document, BuiltInParameter builtinParameter)
 		{
-			Type stype = typeof(Document);
+			Type documentType = typeof(Document);
 
 			Type type = typeof(Parameter);
 			Type adocType = Assembly.GetAssembly(type)?.GetType("ADocument");
@@ -25,7 +25,7 @@ namespace PropertiesTool.ParametersParser.Core
 			FieldInfo idField = elementIdType?.GetField("<alignment member>", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
 
 
-			MethodInfo getADocumentMethod = stype.GetMethod("getADocument", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+			MethodInfo getADocumentMethod = documentType.GetMethod("getADocument", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
 			ConstructorInfo ctor = type.GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly, null,
 				new Type[] { adocType?.MakePointerType(), elementIdType?.MakePointerType() }, null);
 
@@ -41,12 +41,12 @@ namespace PropertiesTool.ParametersParser.Core
 
 			Marshal.StructureToPtr(elementId, elementIdIntPtr, false);
 
-			object builtinParameter_ =
+			object parameter =
 				ctor.Invoke(new object[] { getADocumentMethod.Invoke(document, null), elementIdIntPtr });
 
 			Marshal.FreeHGlobal(elementIdIntPtr);
 
-			return (Parameter)builtinParameter_;
+			return (Parameter)parameter;
 		}
 
 		public static List<BuiltInInfo> GetParametersInfos(Document document, string revitVersionNumber)
