@@ -109,7 +109,7 @@ namespace PropertiesTool.ViewModels
             var parameter = parameterModel.GetParameter(Elements.First());
             SelectedClassification = parameter.GetParameterValue();
 
-            if (SelectedClassification == "" || SelectedClassification == ToolPaletteDialog.ClassificationSelected || SelectedClassification == ToolPaletteDialog.СategorySelected)
+            if (SelectedClassification == "" || SelectedClassification == ToolPaletteDialog.ClassificationSelected || SelectedClassification == ToolPaletteDialog.CategorySelected)
                 if (Classification.Count == 1 || SelectedClassification == "")
                 {
                     // With no choice the value stays empty.
@@ -428,7 +428,7 @@ namespace PropertiesTool.ViewModels
                     }
                     else
                     {
-                        data.Add(ToolPaletteDialog.СategorySelected);
+                        data.Add(ToolPaletteDialog.CategorySelected);
                         Classification = new ObservableCollection<string>(data);
                     }
 
