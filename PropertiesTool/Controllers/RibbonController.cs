@@ -235,8 +235,8 @@ public static class RibbonController
     {
         if (!current.IsFamilyDocument) return true;
 
-        foreach (RibbonPanel allPanel in ComponentManager.Ribbon.FindTab(Resources.Localization.Application.TabName).Panels)
-            allPanel.IsEnabled = false;
+        foreach (RibbonPanel panel in ComponentManager.Ribbon.FindTab(Resources.Localization.Application.TabName).Panels)
+            panel.IsEnabled = false;
 
         return false;
     }
@@ -250,8 +250,8 @@ public static class RibbonController
 
         if (current.IsFamilyDocument) return false;
 
-        foreach (RibbonPanel allPanel in ComponentManager.Ribbon.FindTab(Resources.Localization.Application.TabName).Panels)
-            allPanel.IsEnabled = true;
+        foreach (RibbonPanel panel in ComponentManager.Ribbon.FindTab(Resources.Localization.Application.TabName).Panels)
+            panel.IsEnabled = true;
 
         return true;
     }

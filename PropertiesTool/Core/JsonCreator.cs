@@ -31,7 +31,7 @@ public static class JsonCreator
 
       ParameterModels = JsonSerializer.Deserialize<List<ParameterModel>>(content, serializerOptions)
          .OrderBy(p => p.ParameterName.Name).ToList();
-      InvalidateProjectElements();
+      SetPhaseExpectedValues();
    }
 
    public static void OpenJsonFileClassification(string content)
@@ -155,7 +155,7 @@ public static class JsonCreator
       }
    }
 
-   private static void InvalidateProjectElements()
+   private static void SetPhaseExpectedValues()
    {
       IEnumerable<ParameterModel> parameters = ParameterModels
          .Where(p => p.ParameterName.BuiltInName == "PHASE_CREATED");

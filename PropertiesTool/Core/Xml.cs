@@ -176,9 +176,9 @@ internal abstract class Xml
          if (child.Name != "AvailabilityItem")
             continue;
 
-         XmlNode typeNode = child.SelectSingleNode("BIMQ");
-         if (typeNode is not null)
-            classification.Add(typeNode.InnerText);
+         XmlNode bimqNode = child.SelectSingleNode("BIMQ");
+         if (bimqNode is not null)
+            classification.Add(bimqNode.InnerText);
 
          categoryIdNode = child.SelectSingleNode("CategoryId");
          if (categoryIdNode is null)
@@ -209,8 +209,8 @@ internal abstract class Xml
                }
             }
          }
-         else if (typeNode is not null)
-            BuildClassification(typeNode, categoryIdNode, categoryClassifications);
+         else if (bimqNode is not null)
+            BuildClassification(bimqNode, categoryIdNode, categoryClassifications);
 
          // This can list a category twice if an item repeats it.
          property.ListCategories.Add(categoryIdNode.InnerText);
